@@ -1,0 +1,10 @@
+namespace taldario.LicenseValidator.Machine
+{
+    internal interface IMachineId
+    {
+        /// <summary>
+        /// Sent as the last path segment of the request URL.
+        /// </summary>
+        string GetMachineId();
+    }
+}

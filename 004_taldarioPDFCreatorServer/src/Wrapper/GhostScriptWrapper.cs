@@ -1,0 +1,16 @@
+// ReSharper disable once CheckNamespace
+
+namespace taldario.PDFCreator.Server.Wrapper
+{
+    /// <summary>
+    /// Reports whether a usable Ghostscript installation is found, by asking for the best instance.
+    /// </summary>
+    public class GhostScriptWrapper
+    {
+        public virtual bool HasGhostscriptInstance()
+        {
+            var dis = new Core.Ghostscript.GhostscriptDiscovery();
+            return dis.GetBestGhostscriptInstance() != null;
+        }
+    }
+}
