@@ -6,7 +6,7 @@ namespace taldario.PDFCreator.Server
 {
     public class LicenseCheckerFactory
     {
-        private const Product Product = LicenseValidator.Product.Server;
+        private const Product Product = LicenseValidator.Product.PdfCreatorServer;
         private const string RegistryPath = @"Software\taldario\PDFCreator Server";
         private const RegistryHive Hive = RegistryHive.LocalMachine;
 

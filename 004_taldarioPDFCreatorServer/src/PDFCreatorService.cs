@@ -129,7 +129,7 @@ namespace taldario.PDFCreator.Server
         /// </summary>
         private void LogInvalidActivationStatus(Activation activation)
         {
-            if (activation.Result == Result.ActivationExpired)
+            if (activation.Result == Result.LICENSE_EXPIRED)
             {
                 _logger.Fatal(
                     "Your activation is not valid! Please renew your activation. \nLicense valid until: {0} \nActivation valid until: {1}",

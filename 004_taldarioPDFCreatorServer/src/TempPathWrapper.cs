@@ -14,7 +14,7 @@ namespace taldario.PDFCreator.Server
 
         public string TempFolder { get; }
 
-        private string GetTempPath()
+        public string GetTempPath()
         {
             //http://msdn.microsoft.com/en-us/library/aa364991(v=vs.85).aspx
             var tmpPath = Environment.GetEnvironmentVariable("TMP", EnvironmentVariableTarget.Machine) ?? Path.Combine(Environment.GetEnvironmentVariable("windir") ?? @"C:\Windows", "Temp");
