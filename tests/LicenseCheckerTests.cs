@@ -5,7 +5,7 @@ using taldario.LicenseServer;
 using taldario.LicenseValidator;
 using Xunit;
 
-namespace taldario.Tests
+namespace taldario.PDFCreator.Server.Tests
 {
     public class LicenseCheckerTests : TestEnvironment
     {
@@ -22,7 +22,7 @@ namespace taldario.Tests
             SetServerValue("LicenseServerUrl", licenseServerUrl);
             if (key != null)
                 SetServerValue("LicenseKey", key);
-            return new PDFCreator.Server.LicenseCheckerFactory().ConfigureLicenseChecker();
+            return new LicenseCheckerFactory().ConfigureLicenseChecker();
         }
 
         [Fact]

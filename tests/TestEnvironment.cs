@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace taldario.Tests
+namespace taldario.PDFCreator.Server.Tests
 {
     /// <summary>
     /// The registry key the server and its license checker use, and a temporary folder; both are
