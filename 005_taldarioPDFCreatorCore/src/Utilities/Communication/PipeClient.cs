@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
+using System.Threading;
 
 namespace taldario.PDFCreator.Utilities.Communication
 {
@@ -26,9 +27,8 @@ namespace taldario.PDFCreator.Utilities.Communication
         {
             try
             {
-                using (var client = new NamedPipeClientStream(".", _pipeName, PipeDirection.InOut))
+                using (var client = Connect(_pipeName, TimeSpan.FromSeconds(5)))
                 {
-                    client.Connect(5000);
                     var encoding = new UTF8Encoding(false);
                     var writer = new StreamWriter(client, encoding) { AutoFlush = true };
                     writer.WriteLine(message);
@@ -38,6 +38,28 @@ namespace taldario.PDFCreator.Utilities.Communication
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Tries again until the timeout, as the server is briefly away between two clients.
+        /// </summary>
+        internal static NamedPipeClientStream Connect(string pipeName, TimeSpan timeout)
+        {
+            var deadline = DateTime.UtcNow + timeout;
+            while (true)
+            {
+                var client = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut);
+                try
+                {
+                    client.Connect((int)timeout.TotalMilliseconds);
+                    return client;
+                }
+                catch (Exception) when (DateTime.UtcNow < deadline)
+                {
+                    client.Dispose();
+                    Thread.Sleep(50);
+                }
             }
         }
     }

@@ -41,11 +41,8 @@ namespace taldario.PDFCreator.Utilities.Communication
         {
             try
             {
-                using (var client = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
-                {
-                    client.Connect(500);
+                using (PipeClient.Connect(pipeName, TimeSpan.FromMilliseconds(500)))
                     return true;
-                }
             }
             catch (Exception)
             {
@@ -81,25 +78,40 @@ namespace taldario.PDFCreator.Utilities.Communication
                 throw new ApplicationException("The pipe server " + _serverName + " did not stop.");
         }
 
+        /// <summary>
+        /// The next instance is opened before a connected client is served, so the pipe keeps
+        /// listening and a client that connects meanwhile waits for it.
+        /// </summary>
         private void Listen()
         {
+            var server = CreateServerStream();
             while (_running)
             {
                 try
                 {
-                    using (var server = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1))
+                    server.WaitForConnection();
+                    var connectedServer = server;
+                    server = CreateServerStream();
+                    using (connectedServer)
                     {
-                        server.WaitForConnection();
                         if (_running)
-                            HandleClient(server);
+                            HandleClient(connectedServer);
                     }
                 }
                 catch (Exception ex)
                 {
                     _logger.Warn("Pipe server {0}: {1}", _serverName, ex.Message);
                     Thread.Sleep(100);
+                    server.Dispose();
+                    server = CreateServerStream();
                 }
             }
+            server.Dispose();
+        }
+
+        private NamedPipeServerStream CreateServerStream()
+        {
+            return new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
         }
 
         private void HandleClient(Stream stream)
