@@ -29,7 +29,9 @@ namespace taldario.LicenseValidator
                 return _activationParser.ParsedActivation;
 
             var key = _licenseRegAccess.GetLicenseKey();
-            return new Activation { Result = key == null ? Result.NO_LICENSE_KEY : Result.NO_ACTIVATION, Key = key };
+            if (key == null)
+                return new Activation { Result = Result.NO_LICENSE_KEY, Message = "No license key is stored." };
+            return new Activation { Result = Result.NO_ACTIVATION, Key = key, Message = "The license key has not been activated." };
         }
 
         /// <summary>
@@ -65,17 +67,7 @@ namespace taldario.LicenseValidator
         /// </summary>
         public Activation ActivateString(string encodedOfflineActivationString)
         {
-            string activationString;
-            try
-            {
-                activationString = Decode(encodedOfflineActivationString);
-            }
-            catch (FormatException)
-            {
-                activationString = null;
-            }
-
-            if (!_activationParser.TryParseActivation(activationString))
+            if (!_activationParser.TryParseActivation(Decode(encodedOfflineActivationString)))
                 return new Activation { Result = Result.AUTH_FAILED, Message = "The activation string could not be read." };
 
             SaveActivation(_activationParser.ParsedActivation);
@@ -92,9 +84,19 @@ namespace taldario.LicenseValidator
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
         }
 
+        /// <summary>
+        /// Null when the text is no Base64.
+        /// </summary>
         private static string Decode(string encoded)
         {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(encoded.Trim()));
+            try
+            {
+                return Encoding.UTF8.GetString(Convert.FromBase64String(encoded.Trim()));
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
     }
 }

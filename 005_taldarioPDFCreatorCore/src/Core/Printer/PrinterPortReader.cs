@@ -19,15 +19,13 @@ namespace taldario.PDFCreator.Core.Printer
             {
                 if (key == null)
                     return null;
-                return new PrinterPort { Name = portName, TempFolderName = key.GetValue("TempFolderName", portName) as string };
+                return new PrinterPort { TempFolderName = key.GetValue("TempFolderName", portName) as string };
             }
         }
     }
 
     public class PrinterPort
     {
-        public string Name { get; set; }
-
         /// <summary>
         /// The port's folder below the machine's temp folder.
         /// </summary>

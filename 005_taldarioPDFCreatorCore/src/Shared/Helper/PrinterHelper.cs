@@ -15,7 +15,7 @@ namespace taldario.PDFCreator.Shared.Helper
         /// <summary>
         /// The printers that print to the pdfcmon port.
         /// </summary>
-        public virtual ICollection<string> GetPDFCreatorPrinters()
+        public ICollection<string> GetPDFCreatorPrinters()
         {
             var printers = new List<string>();
             using (var printersKey = Registry.LocalMachine.OpenSubKey(PrintersKey))

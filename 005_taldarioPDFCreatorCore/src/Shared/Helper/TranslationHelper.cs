@@ -5,7 +5,7 @@ using taldario.DataStorage.Storage;
 namespace taldario.PDFCreator.Shared.Helper
 {
     /// <summary>
-    /// Holds the language; a language file "&lt;language&gt;.ini" in the translation folder
+    /// A language file "&lt;language&gt;.ini" in the translation folder
     /// translates texts by section and name. English texts are built in.
     /// </summary>
     public class TranslationHelper
@@ -15,7 +15,6 @@ namespace taldario.PDFCreator.Shared.Helper
 
         private TranslationHelper()
         {
-            Language = "English";
         }
 
         public static TranslationHelper Instance
@@ -23,14 +22,11 @@ namespace taldario.PDFCreator.Shared.Helper
             get { return TranslationHelperInstance; }
         }
 
-        public string Language { get; private set; }
-
         /// <summary>
         /// Without a folder, or without a file for the language, the built-in texts are used.
         /// </summary>
         public void InitTranslator(string language, string translationFolder)
         {
-            Language = language;
             var translations = Data.CreateDataStorage();
             var languageFile = translationFolder == null ? null : Path.Combine(translationFolder, language + ".ini");
             if (languageFile != null && File.Exists(languageFile))
