@@ -1,4 +1,6 @@
 using System.Linq;
+using taldario.PDFCreator.Core.Settings;
+using taldario.PDFCreator.Core.Settings.Enums;
 using taldario.PDFCreator.Server.Settings;
 using Xunit;
 
@@ -30,6 +32,8 @@ namespace taldario.PDFCreator.Server.Tests
         {
             var settingsManager = SaveQueueSettings(TargetFolder);
             var queue = settingsManager.Settings.Queues.Single();
+            settingsManager.Settings.GeneralSettings.TitleReplacement.Add(new TitleReplacement(ReplacementType.Simple, "C:\\new\\tab\t", "\r\n"));
+            settingsManager.SaveSettings(settingsManager.Settings);
             var saved = settingsManager.Settings.Copy();
 
             var loaded = new SettingsManager();
