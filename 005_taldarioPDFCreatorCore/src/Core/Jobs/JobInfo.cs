@@ -80,7 +80,6 @@ namespace taldario.PDFCreator.Core.Jobs
             var iniStorage = new IniStorage();
             iniStorage.SetData(data);
             iniStorage.WriteData(infFile);
-            InfFile = infFile;
         }
 
         private static string Value(Data data, string key)
