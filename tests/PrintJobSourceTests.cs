@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using taldario.PDFCreator.Core.Jobs;
 using Xunit;
 
@@ -56,6 +57,19 @@ namespace taldario.PDFCreator.Server.Tests
             Assert.Equal("Second", jobInfo.SourceFiles.Single().DocumentTitle);
             Assert.Equal(Path.Combine(SpoolFolder, "letter_2", "letter.ps"), jobInfo.SourceFiles.Single().Filename);
             Assert.False(Directory.EnumerateFiles(Path.Combine(Folder, "second")).Any());
+        }
+
+        [Fact]
+        public void JobThatCannotBeMovedWhole_StaysWhereItWas()
+        {
+            var infFile = MakeJob(Path.Combine(Folder, "a"), "page", "Two pages", MappedPrinter, "page");
+            MakeJob(Path.Combine(Folder, "b"), "page", "Two pages", MappedPrinter, "page");
+            File.AppendAllText(infFile, "[1]\nSpoolFileName=../b/page.ps\nPrinterName=" + MappedPrinter + "\n", Encoding.Unicode);
+
+            RunPrintJobSource(infFile);
+
+            Assert.Equal(2, new JobInfo(infFile).SourceFiles.Count);
+            Assert.Empty(Directory.GetDirectories(SpoolFolder));
         }
     }
 }

@@ -9,6 +9,7 @@ using taldario.PDFCreator.Core.Settings.Enums;
 using taldario.PDFCreator.Server.Factories;
 using taldario.PDFCreator.Server.Settings;
 using taldario.PDFCreator.Server.Threading;
+using taldario.PDFCreator.Server.Wrapper;
 using Xunit;
 
 namespace taldario.PDFCreator.Server.Tests
@@ -59,6 +60,18 @@ namespace taldario.PDFCreator.Server.Tests
         }
 
         [Fact]
+        public void WaitForAvailableWorker_Returns_WhenTheLastWorkerFinishesJustBeforeTheEventIsReset()
+        {
+            var resetEvent = new EventResetAfterTheWorkerFinished();
+            var workerManager = new WorkerManager(1) { WorkerResetEvent = resetEvent };
+            workerManager.ThreadPool.StartThread(() => resetEvent.WorkerMayFinish.Wait());
+
+            var waiter = new Thread(workerManager.WaitForAvailableWorker) { IsBackground = true };
+            waiter.Start();
+            Assert.True(waiter.Join(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
         public void JobRefusedWithNoWorkerException_IsQueuedAgainAndStartedLater()
         {
             var settings = new Settings.Settings(null);
@@ -104,6 +117,29 @@ namespace taldario.PDFCreator.Server.Tests
 
             profile.AutoSave.TargetDirectory = Path.Combine(Folder, new string('d', 260));
             Assert.Throws<IOException>(() => new GhostScriptJobFactory().BuildPrintJob(jobInfo, profile));
+        }
+
+        private class EventResetAfterTheWorkerFinished : AutoResetEventWrapper
+        {
+            public readonly ManualResetEventSlim WorkerMayFinish = new ManualResetEventSlim();
+            private readonly ManualResetEventSlim _workerFinished = new ManualResetEventSlim();
+
+            public EventResetAfterTheWorkerFinished() : base(false)
+            {
+            }
+
+            public override void Set()
+            {
+                base.Set();
+                _workerFinished.Set();
+            }
+
+            public override void Reset()
+            {
+                WorkerMayFinish.Set();
+                _workerFinished.Wait();
+                base.Reset();
+            }
         }
 
         private class ThreadPoolRefusingFirstJob : IThreadPool

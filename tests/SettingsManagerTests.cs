@@ -40,6 +40,8 @@ namespace taldario.PDFCreator.Server.Tests
             loaded.LoadSettings();
 
             Assert.Equal(saved, loaded.Settings);
+            Assert.True(loaded.Settings.LoadData(""));
+            Assert.Equal(saved, loaded.Settings);
             Assert.Empty(loaded.CheckSettingsForErrors());
             Assert.Equal(queue, loaded.GetQueueById(queue.Id));
             Assert.Same(loaded.DummyQueue, loaded.GetQueueById(queue.Id + 5));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Win32;
 using taldario.PDFCreator.Core.Jobs;
@@ -50,12 +51,13 @@ namespace taldario.PDFCreator.Server.PrintJobSource
 
                     try
                     {
-                        // If the move fails, the exception is swallowed and the original inf path
-                        // is sent on unchanged, so the server still hears about the job.
+                        // If the move fails, the files already moved go back and the original inf
+                        // path is sent on unchanged, so the server still hears about the job.
                         infFile = EnsureJobFileIsInSpoolForService(infFile);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Logger.Error("The job {0} could not be moved into the spool. {1}", infFile, ex);
                     }
 
                     // Without a running server the job is only logged at Debug; it stays in the
@@ -128,17 +130,30 @@ namespace taldario.PDFCreator.Server.PrintJobSource
             spoolJobName = new UniqueDirectory(spoolJobName).MakeUniqueDirectory();
             Directory.CreateDirectory(spoolJobName);
 
-            foreach (var sourceFile in jobInfo.SourceFiles)
-            {
-                var s = Path.Combine(spoolJobName, Path.GetFileName(sourceFile.Filename));
-                File.Move(sourceFile.Filename, s);
-                // The inf keeps only the bare file name, so source files are resolved relative to
-                // the new job folder.
-                sourceFile.Filename = Path.GetFileName(sourceFile.Filename);
-            }
-
             var spoolInfFile = Path.Combine(spoolJobName, jobName + ".inf");
-            jobInfo.SaveInf(spoolInfFile);
+            var movedFiles = new Dictionary<string, string>();
+            try
+            {
+                foreach (var sourceFile in jobInfo.SourceFiles)
+                {
+                    var s = Path.Combine(spoolJobName, Path.GetFileName(sourceFile.Filename));
+                    File.Move(sourceFile.Filename, s);
+                    movedFiles.Add(s, sourceFile.Filename);
+                    // The inf keeps only the bare file name, so source files are resolved relative to
+                    // the new job folder.
+                    sourceFile.Filename = Path.GetFileName(sourceFile.Filename);
+                }
+
+                jobInfo.SaveInf(spoolInfFile);
+            }
+            catch (Exception)
+            {
+                // Files moved before the failure go back, so the original inf names them again.
+                foreach (var movedFile in movedFiles)
+                    File.Move(movedFile.Key, movedFile.Value);
+                Directory.Delete(spoolJobName, true);
+                throw;
+            }
 
             // The original inf is deleted only after the new one is saved, so a failed save leaves
             // the job readable at its old location.

@@ -9,6 +9,7 @@ namespace taldario.PDFCreator.Server
     public class TempFolderCleaner
     {
         private Timer _timer;
+        private readonly object _timerLock = new object();
         private readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
@@ -23,15 +24,18 @@ namespace taldario.PDFCreator.Server
 
         public void Stop()
         {
-            DisposeTimer();
+            lock (_timerLock)
+                DisposeTimer();
         }
 
         private void TimerCallback(Object state)
         {
             CleanTempFiles();
             // Start cleans again, so each timer tick cleans twice and replaces _timer without
-            // disposing the old one.
-            Start();
+            // disposing the old one. After Stop the timer is null and no run is scheduled.
+            lock (_timerLock)
+                if (_timer != null)
+                    Start();
         }
 
         public void CleanTempFiles()

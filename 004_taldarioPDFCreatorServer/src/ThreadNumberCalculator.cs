@@ -32,12 +32,14 @@ namespace taldario.PDFCreator.Server
         {
             int cpuCount = 0;
 
-            var searcher = new ManagementObjectSearcher("Select * from Win32_ComputerSystem");
-
-            foreach (var item in searcher.Get())
+            using (var searcher = new ManagementObjectSearcher("Select * from Win32_ComputerSystem"))
+            using (var results = searcher.Get())
             {
-                // Only the last result row is kept here, not a sum.
-                cpuCount = int.Parse(item["NumberOfProcessors"].ToString());
+                foreach (var item in results)
+                {
+                    // Only the last result row is kept here, not a sum.
+                    cpuCount = int.Parse(item["NumberOfProcessors"].ToString());
+                }
             }
 
             return cpuCount;
@@ -47,11 +49,13 @@ namespace taldario.PDFCreator.Server
         {
             int coreCount = 0;
 
-            var searcher = new ManagementObjectSearcher("Select * from Win32_Processor");
-
-            foreach (var item in searcher.Get())
+            using (var searcher = new ManagementObjectSearcher("Select * from Win32_Processor"))
+            using (var results = searcher.Get())
             {
-                coreCount += int.Parse(item["NumberOfCores"].ToString());
+                foreach (var item in results)
+                {
+                    coreCount += int.Parse(item["NumberOfCores"].ToString());
+                }
             }
 
             return coreCount;

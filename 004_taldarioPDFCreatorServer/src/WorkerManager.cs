@@ -66,10 +66,10 @@ namespace taldario.PDFCreator.Server
                 return true;
             }
 
-            // A worker that finishes between the count check and this Reset can have its signal
+            // Counts again after the Reset, as a worker that finished before it had its signal
             // cleared.
             WorkerResetEvent.Reset();
-            return false;
+            return ThreadPool.GetAvailableThreads() > 0;
         }
 
         public virtual void WaitForAvailableWorker()

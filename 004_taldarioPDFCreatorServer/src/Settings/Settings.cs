@@ -42,8 +42,9 @@ namespace taldario.PDFCreator.Server.Settings
                 data.Clear();
                 storage.SetData(data);
                 storage.ReadData(path);
-                // Queues are appended, not replaced, so loading twice into the same instance
-                // duplicates them.
+                // Starts from the defaults, so loading twice into the same instance reads each list
+                // item once.
+                Init();
                 ReadValues(data, "");
                 return true;
             }
