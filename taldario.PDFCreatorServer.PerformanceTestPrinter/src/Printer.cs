@@ -22,14 +22,14 @@ namespace taldario.PDFCreator.Server.PerformanceTest.Printer
         private static void Main(string[] args)
         {
             var printer = new Printer();
-            printer.DoStuff(args);
+            printer.Run(args);
         }
 
-        private void DoStuff(string[] args)
+        private void Run(string[] args)
         {
             try
             {
-                PrintStuff(args);
+                PrintDocuments(args);
             }
             catch (Exception ex)
             {
@@ -42,7 +42,7 @@ namespace taldario.PDFCreator.Server.PerformanceTest.Printer
             _logger.Info("done printing");
         }
 
-        private void PrintStuff(string[] args)
+        private void PrintDocuments(string[] args)
         {
             var commandLine = new CommandLineParser(args);
             var printerName = commandLine.GetArgument("PrinterName");

@@ -136,9 +136,9 @@ namespace taldario.PDFCreator.Server.PrintJobSource
             {
                 foreach (var sourceFile in jobInfo.SourceFiles)
                 {
-                    var s = Path.Combine(spoolJobName, Path.GetFileName(sourceFile.Filename));
-                    File.Move(sourceFile.Filename, s);
-                    movedFiles.Add(s, sourceFile.Filename);
+                    var spoolFile = Path.Combine(spoolJobName, Path.GetFileName(sourceFile.Filename));
+                    File.Move(sourceFile.Filename, spoolFile);
+                    movedFiles.Add(spoolFile, sourceFile.Filename);
                     // The inf keeps only the bare file name, so source files are resolved relative to
                     // the new job folder.
                     sourceFile.Filename = Path.GetFileName(sourceFile.Filename);

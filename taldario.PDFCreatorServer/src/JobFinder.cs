@@ -31,15 +31,15 @@ namespace taldario.PDFCreator.Server
         /// </summary>
         public virtual void FindSpooledJobs()
         {
-            var popFolder = GetSpoolFolder();
-            if (!_directory.Exists(popFolder))
+            var spoolFolder = GetSpoolFolder();
+            if (!_directory.Exists(spoolFolder))
                 return;
             if (HandleJobAction == null)
                 return;
 
             // Each .inf file found counts as one waiting job, so the logged count is the number of
             // files.
-            var foundFiles = _directory.GetFiles(popFolder, "*.inf", SearchOption.AllDirectories);
+            var foundFiles = _directory.GetFiles(spoolFolder, "*.inf", SearchOption.AllDirectories);
             _logger.Info("Looking for existing print jobs in spool. {0} jobs found.", foundFiles.Length);
 
             foreach (var file in foundFiles)

@@ -36,7 +36,7 @@ namespace taldario.PDFCreator.Server
             var settingsManager = LoadSettings();
             // Logging level comes from the loaded settings, so settings must be loaded before
             // logging is configured.
-            InitalizeLogging(settingsManager);
+            InitializeLogging(settingsManager);
 
             _pdfCreatorServer = new PDFCreatorServer(settingsManager);
             _licenseChecker = ConfigureLicenseChecker();
@@ -48,7 +48,7 @@ namespace taldario.PDFCreator.Server
             return licenceCheckerFactory.ConfigureLicenseChecker();
         }
 
-        private static void InitalizeLogging(SettingsManager settingsManager)
+        private static void InitializeLogging(SettingsManager settingsManager)
         {
             Shared.Helper.Logging.LoggingHelper.InitEventLogLogger("PDFCreatorService", "PDFCreator Server",
                 settingsManager.Settings.GeneralSettings.LoggingLevel);

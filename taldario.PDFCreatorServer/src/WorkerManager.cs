@@ -93,15 +93,15 @@ namespace taldario.PDFCreator.Server
                 return;
             }
             // Stays 0 if there are no source files; it is used only in log messages.
-            var job_number=0;
+            var jobNumber = 0;
             try
             {
-                job_number = jobInfo.SourceFiles.First().JobCounter;
+                jobNumber = jobInfo.SourceFiles.First().JobCounter;
             }
             catch (Exception)
             {
             }
-           
+
             // Kept null when building the job fails, so the error log leaves out the output file
             // lines.
             IJob printJob = null;
@@ -114,17 +114,17 @@ namespace taldario.PDFCreator.Server
 
                 if (printJob.Success)
                 {
-                    _logger.Info("Successfully completed print job {0}: \n{1}", job_number, jobInfoMessage);
+                    _logger.Info("Successfully completed print job {0}: \n{1}", jobNumber, jobInfoMessage);
                 }
                 else
                 {
-                    _logger.Warn("Print job {0} was not successful: {1}\n{2}", job_number, printJob.ErrorMessage, jobInfo.InfFile);
+                    _logger.Warn("Print job {0} was not successful: {1}\n{2}", jobNumber, printJob.ErrorMessage, jobInfo.InfFile);
                 }
             }
             catch (Exception e)
             {
                 _logger.Error("An error occured during print job {0}: {1} \n{2}",
-                    job_number, e,
+                    jobNumber, e,
                     BuildJobInfoString(jobInfo, printJob));
             }
         }

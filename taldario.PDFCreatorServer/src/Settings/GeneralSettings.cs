@@ -55,12 +55,12 @@ namespace taldario.PDFCreator.Server.Settings
             {
                 // Parses with the current culture, while StoreValues writes the counts with
                 // ToString without a culture argument.
-                var pMappingsCount = int.Parse(data.GetValue(path + "PrinterMappings\\numClasses"));
-                for (var i = 0; i < pMappingsCount; i++)
+                var printerMappingCount = int.Parse(data.GetValue(path + "PrinterMappings\\numClasses"));
+                for (var i = 0; i < printerMappingCount; i++)
                 {
-                    var pMapping = new PrinterMapping();
-                    pMapping.ReadValues(data, path + "PrinterMappings\\" + i + "\\");
-                    PrinterMappings.Add(pMapping);
+                    var printerMapping = new PrinterMapping();
+                    printerMapping.ReadValues(data, path + "PrinterMappings\\" + i + "\\");
+                    PrinterMappings.Add(printerMapping);
                 }
             }
             catch
@@ -104,9 +104,9 @@ namespace taldario.PDFCreator.Server.Settings
                 var titleReplacementCount = int.Parse(data.GetValue(path + "TitleReplacement\\numClasses"));
                 for (var i = 0; i < titleReplacementCount; i++)
                 {
-                    var tRep = new TitleReplacement();
-                    tRep.ReadValues(data, path + "TitleReplacement\\" + i + "\\");
-                    TitleReplacement.Add(tRep);
+                    var titleReplacement = new TitleReplacement();
+                    titleReplacement.ReadValues(data, path + "TitleReplacement\\" + i + "\\");
+                    TitleReplacement.Add(titleReplacement);
                 }
             }
             catch
@@ -142,21 +142,21 @@ namespace taldario.PDFCreator.Server.Settings
         /// </summary>
         public GeneralSettings Copy()
         {
-            var s = new GeneralSettings();
+            var copy = new GeneralSettings();
 
-            s.PrinterMappings = new List<PrinterMapping>();
+            copy.PrinterMappings = new List<PrinterMapping>();
             for (var i = 0; i < PrinterMappings.Count; i++)
-                s.PrinterMappings.Add(PrinterMappings[i].Copy());
+                copy.PrinterMappings.Add(PrinterMappings[i].Copy());
 
-            s.Language = Language;
-            s.LoggingLevel = LoggingLevel;
-            s.NumberOfThreads = NumberOfThreads;
+            copy.Language = Language;
+            copy.LoggingLevel = LoggingLevel;
+            copy.NumberOfThreads = NumberOfThreads;
 
-            s.TitleReplacement = new List<TitleReplacement>();
+            copy.TitleReplacement = new List<TitleReplacement>();
             for (var i = 0; i < TitleReplacement.Count; i++)
-                s.TitleReplacement.Add(TitleReplacement[i].Copy());
+                copy.TitleReplacement.Add(TitleReplacement[i].Copy());
 
-            return s;
+            return copy;
         }
 
         /// <summary>

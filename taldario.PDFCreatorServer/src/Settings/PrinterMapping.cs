@@ -64,10 +64,10 @@ namespace taldario.PDFCreator.Server.Settings
 
         public PrinterMapping Copy()
         {
-            var s = new PrinterMapping();
-            s.PrinterName = PrinterName;
-            s.QueueId = QueueId;
-            return s;
+            var copy = new PrinterMapping();
+            copy.PrinterName = PrinterName;
+            copy.QueueId = QueueId;
+            return copy;
         }
 
         /// <summary>

@@ -93,9 +93,9 @@ namespace taldario.PDFCreator.Server.Settings
                 // A failure while reading queue i stops the loop, keeping only queues 0 to i-1.
                 for (int i = 0; i < queueCount; i++)
                 {
-                    var conversionProfile = new Queue();
-                    conversionProfile.ReadValues(data, path + "Queues\\" + i + "\\");
-                    Queues.Add(conversionProfile);
+                    var queue = new Queue();
+                    queue.ReadValues(data, path + "Queues\\" + i + "\\");
+                    Queues.Add(queue);
                 }
             }
             catch { }
