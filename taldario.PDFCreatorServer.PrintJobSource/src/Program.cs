@@ -110,9 +110,7 @@ namespace taldario.PDFCreator.Server.PrintJobSource
 
         private static string GetSpoolFolderPath()
         {
-            var t = new TempPathWrapper();
-            var temppath = t.GetTempPath();
-            return Path.Combine(temppath, "Spool");
+            return Path.Combine(new TempPathWrapper().GetTempPath(), "Spool");
         }
 
         private static string MoveSpoolFile(string infFile)

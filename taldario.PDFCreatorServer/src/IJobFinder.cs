@@ -8,7 +8,7 @@ namespace taldario.PDFCreator.Server
         /// <summary>
         /// Called with each spooled job found, receiving a string argument.
         /// </summary>
-        Action<String> HandleJobAction { get; set; }
+        Action<string> HandleJobAction { get; set; }
         void FindSpooledJobs();
     }
 }

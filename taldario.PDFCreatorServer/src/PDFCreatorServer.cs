@@ -40,9 +40,7 @@ namespace taldario.PDFCreator.Server
 
         private void HandleNewPrintEvent(object sender, JobInfoEventArgs jobInfoEventArgs)
         {
-            var infFilePath = jobInfoEventArgs.InfFilePath;
-
-            CreateNewJobInfo(infFilePath);
+            CreateNewJobInfo(jobInfoEventArgs.InfFilePath);
         }
 
         /// <summary>

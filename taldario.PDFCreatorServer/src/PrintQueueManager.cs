@@ -53,9 +53,9 @@ namespace taldario.PDFCreator.Server
 
             foreach (var queue in settings.Queues)
             {
-                if (queue.ConversionProfile.AutoSave.TargetDirectory=="")
+                if (queue.ConversionProfile.AutoSave.TargetDirectory == "")
                 {
-                    _logger.Warn("the queue {0} has no target directory and will not be used.",queue.Name);
+                    _logger.Warn("the queue {0} has no target directory and will not be used.", queue.Name);
                     continue;
                 }
 
@@ -101,7 +101,7 @@ namespace taldario.PDFCreator.Server
 
         public virtual void StartPollingQueues()
         {
-            if(IsRunning)
+            if (IsRunning)
                 throw new System.InvalidOperationException();
 
             IsRunning = true;

@@ -25,7 +25,7 @@ namespace taldario.PDFCreator.Server
         private readonly IThreadNumberCalculator _threadCalculator;
 
         public SettingsManager()
-            : this(new RegistryStorage(RegistryHive.LocalMachine, SettingsRegPath, true), new ThreadNumberCalculator(),new PrinterHelper())
+            : this(new RegistryStorage(RegistryHive.LocalMachine, SettingsRegPath, true), new ThreadNumberCalculator(), new PrinterHelper())
         {
         }
 
@@ -59,7 +59,7 @@ namespace taldario.PDFCreator.Server
         public void LoadSettings(IStorage storage, string path)
         {
             Settings = new Settings.Settings(Storage);
-            Settings.LoadData(storage,path);
+            Settings.LoadData(storage, path);
 
             // The steps run in order: profiles are fixed up first, defaults are filled in,
             // mappings are synced to the installed printers, and then the highest queue id is
@@ -168,8 +168,7 @@ namespace taldario.PDFCreator.Server
 
         public IList<string> CheckSettingsForErrors()
         {
-            var checker =  new SettingsChecker(_threadCalculator);
-            return checker.CheckSettings(Settings);
+            return new SettingsChecker(_threadCalculator).CheckSettings(Settings);
         }
 
         private void RemoveInvalidActions()

@@ -28,7 +28,7 @@ namespace taldario.PDFCreator.Server
                 DisposeTimer();
         }
 
-        private void TimerCallback(Object state)
+        private void TimerCallback(object state)
         {
             CleanTempFiles();
             // Start cleans again, so each timer tick cleans twice and replaces _timer without
@@ -79,7 +79,7 @@ namespace taldario.PDFCreator.Server
 
             foreach (var fileInfo in directoryInfo.GetFiles())
             {
-                if (DateTime.UtcNow - (fileInfo.CreationTimeUtc) > minAge)
+                if (DateTime.UtcNow - fileInfo.CreationTimeUtc > minAge)
                 {
                     File.Delete(fileInfo.FullName);
                     _logger.Trace("Cleaned up old file: {0}", fileInfo.FullName);

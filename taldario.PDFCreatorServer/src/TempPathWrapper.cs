@@ -24,8 +24,7 @@ namespace taldario.PDFCreator.Server
 
         private string GetTempFolderName()
         {
-            var portReader = new PrinterPortReader();
-            var port = portReader.ReadPrinterPort("pdfcmon");
+            var port = new PrinterPortReader().ReadPrinterPort("pdfcmon");
             // Falls back to a fixed folder name when the port "pdfcmon" cannot be read.
             if (port == null)
                 return "PDFCreator Server";

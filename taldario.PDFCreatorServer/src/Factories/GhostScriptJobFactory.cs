@@ -18,7 +18,7 @@ namespace taldario.PDFCreator.Server.Factories
 
         public GhostScriptJobFactory()
         {
-            _logger = NLog.LogManager.GetCurrentClassLogger();
+            _logger = LogManager.GetCurrentClassLogger();
             _tempFolderProvider = new TempPathWrapper();
         }
 
@@ -49,13 +49,13 @@ namespace taldario.PDFCreator.Server.Factories
                      job.ComposeOutputFilename());
 
             try
-                {
+            {
                 outputFilePath = FileUtil.Instance.EllipsisForTooLongPath(outputFilePath);
                 _logger.Trace("FilePath after ellipsis: " + outputFilePath);
             }
             catch (ArgumentException)
-                {
-                throw new IOException("The file path is only a directory or the directory itself is already too long to append a filename under the limits of Windows (max " + 259 + " characters): " + outputFilePath);
+            {
+                throw new IOException("The file path is only a directory or the directory itself is already too long to append a filename under the limits of Windows (max " + FileUtil.MaxPathLength + " characters): " + outputFilePath);
             }
             return outputFilePath;
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Text;
 using taldario.DataStorage;
@@ -41,7 +40,7 @@ namespace taldario.PDFCreator.Server.Settings
 
             // A missing or unparsable Id falls back to 0 instead of failing the whole load; Name
             // likewise falls back to an empty string.
-            try { Id = Int32.Parse(data.GetValue(path + "Id"), CultureInfo.InvariantCulture); }
+            try { Id = int.Parse(data.GetValue(path + "Id"), CultureInfo.InvariantCulture); }
             catch { Id = 0; }
             try { Name = Data.UnescapeString(data.GetValue(path + "Name")); }
             catch { Name = ""; }
@@ -58,7 +57,7 @@ namespace taldario.PDFCreator.Server.Settings
         {
             var queue = new Queue();
             // The profile is copied so edits to the copy never reach this queue's profile.
-            queue.ConversionProfile = this.ConversionProfile.Copy();
+            queue.ConversionProfile = ConversionProfile.Copy();
             queue.Id = Id;
             queue.Name = Name;
             return queue;

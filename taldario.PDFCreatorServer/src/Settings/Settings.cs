@@ -30,7 +30,6 @@ namespace taldario.PDFCreator.Server.Settings
         {
             Init();
             this.storage = storage;
-            data = Data.CreateDataStorage();
         }
 
         public bool LoadData(IStorage storage, string path)

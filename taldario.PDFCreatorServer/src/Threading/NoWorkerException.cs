@@ -11,9 +11,8 @@ namespace taldario.PDFCreator.Server.Threading
     /// </summary>
     public class NoWorkerException : Exception
     {
-        public NoWorkerException() : base()
+        public NoWorkerException()
         {
-            
         }
     }
 }

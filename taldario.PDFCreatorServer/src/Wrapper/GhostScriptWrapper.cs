@@ -9,8 +9,7 @@ namespace taldario.PDFCreator.Server.Wrapper
     {
         public virtual bool HasGhostscriptInstance()
         {
-            var dis = new Core.Ghostscript.GhostscriptDiscovery();
-            return dis.GetBestGhostscriptInstance() != null;
+            return new Core.Ghostscript.GhostscriptDiscovery().GetBestGhostscriptInstance() != null;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace taldario.PDFCreator.Server.Wrapper
 
         public virtual void AddPipeMessageHandler(EventHandler<MessageEventArgs> handleNewPipeMessage)
         {
-            _pipeServer.OnNewMessage+=handleNewPipeMessage;
+            _pipeServer.OnNewMessage += handleNewPipeMessage;
         }
     }
 }
